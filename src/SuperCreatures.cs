@@ -12,7 +12,7 @@ namespace SuperCreatures
         /// <summary>
         /// RenderSettings_Postfix compares against this same string as a literal.
         /// </summary>
-        public const string GUID = "com.belteTra.supercreatures";
+        public const string GUID = "com.howToFish.supercreatures";
         public const string NAME = "SuperCreatures";
         public const string VERSION = "1.0.3";
     }
@@ -45,7 +45,7 @@ namespace SuperCreatures
                 var guid = guidField != null ? (string)guidField.GetValue(selectedObj) : null;
                 // This literal must stay equal to PluginInfo.GUID, or the labels are never
                 // translated; only the settings page of this mod is changed.
-                if (guid != "com.belteTra.supercreatures") return;
+                if (guid != "com.howToFish.supercreatures") return;
 
                 var rightField = AccessTools.Field(__instance.GetType(), "_right");
                 var rightRect = rightField != null ? (RectTransform)rightField.GetValue(__instance) : null;

@@ -961,7 +961,7 @@ namespace SuperCreatures
         /// GameInfo item table filtered by category; the slot machine's items filtered; then any
         /// slot machine item; then any boat preset.
         /// </summary>
-        private static SkinPreset GetSamplePresetForFilter(SlotItemFilter filter)
+        internal static SkinPreset GetSamplePresetForFilter(SlotItemFilter filter)
         {
             try
             {
