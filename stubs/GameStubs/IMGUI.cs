@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin, Event) in place of its
 // renderer: it draws nothing, and keeps what a frame drew as text, a line a control and one line for each
-// horizontal group, for the host to print. The host clicks a button or sets a slider for the next frame.
+// horizontal group, for the host to print. The host clicks a button or sets a slider for the next frame,
+// whose OnGUI for that input comes before its repaint, as in Unity.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -130,6 +131,11 @@ namespace UnityEngine
 
         /// <summary>The stand-in moves no window.</summary>
         public static void DragWindow(Rect position) { }
+
+        internal static bool InputPending
+        {
+            get { return _clicked != null || _sliderNumber > 0; }
+        }
 
         internal static void BeginFrame(Event guiEvent)
         {

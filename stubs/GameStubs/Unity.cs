@@ -369,20 +369,30 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The host's part of Unity's player loop: one frame runs Update on every live object, then OnGUI
-    /// with the frame's event, with the given keys pressed in that frame.
+    /// The host's part of Unity's player loop: one frame runs Update on every live object with the given
+    /// keys pressed, then OnGUI: first for the host's mouse event, click or slider, if any, then for the
+    /// repaint, which is what the frame drew.
     /// </summary>
     public static class PlayerLoop
     {
+        private static Vector2 _mousePosition;
+
         public static void RunFrame(IEnumerable<KeyCode> pressed = null, Event guiEvent = null)
         {
             Input.PressedThisFrame.Clear();
             if (pressed != null) Input.PressedThisFrame.UnionWith(pressed);
             foreach (GameObject go in Object.LiveObjects<GameObject>()) go.SendMessage("Update");
-            GUI.BeginFrame(guiEvent ?? new Event(EventType.Repaint, new Vector2(0f, 0f)));
+            if (guiEvent != null) _mousePosition = guiEvent.mousePosition;
+            if (guiEvent != null || GUI.InputPending) RunOnGUI(guiEvent ?? new Event(EventType.MouseUp, _mousePosition));
+            RunOnGUI(new Event(EventType.Repaint, _mousePosition));
+            Input.PressedThisFrame.Clear();
+        }
+
+        private static void RunOnGUI(Event guiEvent)
+        {
+            GUI.BeginFrame(guiEvent);
             foreach (GameObject go in Object.LiveObjects<GameObject>()) go.SendMessage("OnGUI");
             GUI.EndFrame();
-            Input.PressedThisFrame.Clear();
         }
     }
 }
