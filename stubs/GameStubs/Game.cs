@@ -61,7 +61,7 @@ public class Creature : Item
 {
     public BossType BossType;
     public float BossHpMultiplier = 1f;
-    // Public in the game too.
+    // Public in the game too, where the plug-in looks it up as non-public.
     public SyncVar<bool> _isDrip;
 
     public bool IsDrip { get { return _isDrip.Value; } }
@@ -167,6 +167,7 @@ public class GameInfo : MonoBehaviour
 
 public class SlotMachine : MonoBehaviour
 {
+    /// <summary>The item ID that stands for the boat in a spin.</summary>
     public const byte BoatID = 255;
     public static Item[] AvailableItems = new Item[0];
     public static bool ExcludeBoat;

@@ -370,8 +370,8 @@ namespace UnityEngine
 
     /// <summary>
     /// The host's part of Unity's player loop: one frame runs Update on every live object with the given
-    /// keys pressed, then OnGUI: first for the host's mouse event, click or slider, if any, then for the
-    /// repaint, which is what the frame drew.
+    /// keys pressed, then OnGUI: first for the host's mouse event, or a mouse up for its click or slider,
+    /// if any, then for the repaint, which is what the frame drew.
     /// </summary>
     public static class PlayerLoop
     {
