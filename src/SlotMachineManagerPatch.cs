@@ -50,13 +50,14 @@ namespace SuperCreatures
             List<Item> pool = all.FindAll(it => it == null ? filter == SlotItemFilter.All || filter == SlotItemFilter.BoatsOnly : MatchesItem(it, filter));
             // A filter that leaves nothing keeps the whole pool.
             if (pool.Count == 0) pool = all;
+            List<float> weights = pool.ConvertAll(GetWeight);
 
             byte[] itemIDs = new byte[SlotCount];
             byte[] itemSkins = new byte[SlotCount];
             byte rolled = (byte)UnityEngine.Random.Range(0, SlotCount);
             for (int i = 0; i < SlotCount; i++)
             {
-                Item item = Draw(pool);
+                Item item = pool[Draw(weights)];
                 SkinPreset preset = GetPreset(item);
                 itemIDs[i] = item != null ? item.ID : BoatItemId;
                 itemSkins[i] = preset != null ? preset.GetRandomSkinIndex(i == rolled ? RollRarity() : Rarity.Common) : (byte)0;
@@ -115,24 +116,23 @@ namespace SuperCreatures
         }
 
         /// <summary>
-        /// Draws by weight, so a weight of 0 never comes up while another is above 0. With every
-        /// weight at 0 each is as likely.
+        /// Draws an index by weight, so a weight of 0 never comes up while another is above 0. With
+        /// every weight at 0 each is as likely.
         /// </summary>
-        private static Item Draw(List<Item> pool)
+        private static int Draw(List<float> weights)
         {
             float total = 0f;
-            foreach (Item it in pool) total += GetWeight(it);
-            if (total <= 0f) return pool[UnityEngine.Random.Range(0, pool.Count)];
+            foreach (float weight in weights) total += weight;
+            if (total <= 0f) return UnityEngine.Random.Range(0, weights.Count);
 
             float roll = UnityEngine.Random.Range(0f, total);
-            foreach (Item it in pool)
+            for (int i = 0; i < weights.Count; i++)
             {
-                float weight = GetWeight(it);
-                if (roll < weight) return it;
-                roll -= weight;
+                if (roll < weights[i]) return i;
+                roll -= weights[i];
             }
             // Random.Range may return the total itself.
-            return pool.FindLast(it => GetWeight(it) > 0f);
+            return weights.FindLastIndex(weight => weight > 0f);
         }
 
         /// <summary>
