@@ -25,6 +25,7 @@ namespace SuperCreatures.Example
             "  click <text>       click the overlay's button with that text, in one frame\n" +
             "  slide <n> <value>  set the overlay's n-th slider (from 1, in drawing order), in one frame\n" +
             "  drag <dx> <dy>     drag the overlay's bottom-right corner by dx,dy (three frames)\n" +
+            "  move <dx> <dy>     drag the overlay's header by dx,dy (three frames)\n" +
             "  frame              run one frame\n" +
             "  inputs             use each game input once and tell which reached the game\n" +
             "  hook <fish>        a fish of that kind bites the rod\n" +
@@ -113,7 +114,10 @@ namespace SuperCreatures.Example
                     return Frame(null, null);
                 case "drag":
                     float dx, dy;
-                    if (args.Length == 2 && TryParse(args[0], out dx) && TryParse(args[1], out dy)) return Drag(dx, dy);
+                    if (args.Length == 2 && TryParse(args[0], out dx) && TryParse(args[1], out dy)) return Drag(window => new Vector2(window.x + window.width - 12f, window.y + window.height - 12f), dx, dy);
+                    break;
+                case "move":
+                    if (args.Length == 2 && TryParse(args[0], out dx) && TryParse(args[1], out dy)) return Drag(window => new Vector2(window.x + 100f, window.y + 20f), dx, dy);
                     break;
                 case "frame":
                     if (arg.Length == 0) return Frame(null, null);
@@ -152,13 +156,13 @@ namespace SuperCreatures.Example
             return text.ToString();
         }
 
-        private string Drag(float dx, float dy)
+        /// <summary>Presses the mouse at the overlay's point that grab picks, drags it by dx,dy and lets go.</summary>
+        private string Drag(Func<Rect, Vector2> grab, float dx, float dy)
         {
             if (GUI.LastWindow == null) return "The overlay is closed.\n";
-            Rect window = GUI.LastWindow.Value;
-            Vector2 corner = new Vector2(window.x + window.width - 12f, window.y + window.height - 12f);
-            Vector2 to = corner + new Vector2(dx, dy);
-            return Frame(null, new UnityEngine.Event(EventType.MouseDown, corner))
+            Vector2 from = grab(GUI.LastWindow.Value);
+            Vector2 to = from + new Vector2(dx, dy);
+            return Frame(null, new UnityEngine.Event(EventType.MouseDown, from))
                 + Frame(null, new UnityEngine.Event(EventType.MouseDrag, to))
                 + Frame(null, new UnityEngine.Event(EventType.MouseUp, to));
         }

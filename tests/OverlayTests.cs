@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -147,6 +148,29 @@ namespace SuperCreatures.Tests
             Open();
             Assert.Contains("Window: x=30 y=30 width=700 height=670", World.Execute("drag 100 50"));
             Assert.Contains("Window: x=30 y=30 width=500 height=420", World.Execute("drag -1000 -1000"));
+        }
+
+        [Fact]
+        public void HeaderDrag_Moves_KeepingSize_AndStaysOnScreen()
+        {
+            Open();
+            Rect start = GUI.LastWindow.Value;
+            try
+            {
+                Assert.Contains(Window(start.x + 200f, start.y + 100f, start), World.Execute("move 200 100"));
+                Assert.Contains(Window(1920f - start.width, 0f, start), World.Execute("move 5000 -5000"));
+            }
+            finally
+            {
+                // Back to where the other tests expect it.
+                Rect moved = GUI.LastWindow.Value;
+                World.Execute(string.Format(CultureInfo.InvariantCulture, "move {0} {1}", start.x - moved.x, start.y - moved.y));
+            }
+        }
+
+        private static string Window(float x, float y, Rect size)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "Window: x={0} y={1} width={2} height={3}", x, y, size.width, size.height);
         }
     }
 

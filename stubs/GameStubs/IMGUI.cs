@@ -1,7 +1,8 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUISkin, Event) in place of its
 // renderer: it draws nothing, and keeps what a frame drew as text, a line a control and one line for each
 // horizontal group, for the host to print. The host clicks a button or sets a slider for the next frame,
-// whose OnGUI for that input comes before its repaint, as in Unity.
+// whose OnGUI for that input comes before its repaint, as in Unity. A window moves when dragged by its
+// DragWindow rect.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -94,6 +95,10 @@ namespace UnityEngine
         private static string _clicked;
         private static int _sliderNumber, _slidersDrawn;
         private static float _sliderValue;
+        private static Rect _window, _dragStartWindow;
+        private static int _windowId;
+        private static int? _draggedWindow;
+        private static Vector2 _dragStartMouse;
 
         public static GUISkin skin { get; set; } = new GUISkin();
         public static int depth { get; set; }
@@ -121,16 +126,42 @@ namespace UnityEngine
             _sliderValue = value;
         }
 
+        /// <summary>Draws the window; the rect it returns carries the move of a drag by DragWindow.</summary>
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style)
         {
             LastWindow = clientRect;
             Record(string.Format(CultureInfo.InvariantCulture, "Window: x={0} y={1} width={2} height={3}", clientRect.x, clientRect.y, clientRect.width, clientRect.height));
+            _window = clientRect;
+            _windowId = id;
             func(id);
-            return clientRect;
+            // A release anywhere, used or not, ends the drag.
+            if (Event.current.rawType == EventType.MouseUp) _draggedWindow = null;
+            return _window;
         }
 
-        /// <summary>The stand-in moves no window.</summary>
-        public static void DragWindow(Rect position) { }
+        /// <summary>
+        /// A press that no control has used, inside the window and the rect (in the window's own
+        /// coordinates), starts dragging the window; each mouse drag then moves it by the mouse's
+        /// movement since the press.
+        /// </summary>
+        public static void DragWindow(Rect position)
+        {
+            Event current = Event.current;
+            Rect dragRect = new Rect(_window.x + position.x, _window.y + position.y, position.width, position.height);
+            if (current.type == EventType.MouseDown && _window.Contains(current.mousePosition) && dragRect.Contains(current.mousePosition))
+            {
+                _draggedWindow = _windowId;
+                _dragStartMouse = current.mousePosition;
+                _dragStartWindow = _window;
+                current.Use();
+            }
+            else if (current.type == EventType.MouseDrag && _draggedWindow == _windowId)
+            {
+                Vector2 moved = current.mousePosition - _dragStartMouse;
+                _window = new Rect(_dragStartWindow.x + moved.x, _dragStartWindow.y + moved.y, _window.width, _window.height);
+                current.Use();
+            }
+        }
 
         internal static bool InputPending
         {
