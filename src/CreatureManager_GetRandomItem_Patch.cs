@@ -25,25 +25,8 @@ namespace SuperCreatures
         {
             if (!SuperCreaturesPlugin.ModEnabled.Value || weights == null || weights.Count == 0) return true;
 
-            float[] scaled = new float[weights.Count];
-            float total = 0f;
-            for (int i = 0; i < weights.Count; i++)
-            {
-                scaled[i] = weights[i].Weight * GetMultiplier(weights[i].Fishable);
-                total += scaled[i];
-            }
-
-            float roll = UnityEngine.Random.Range(0f, total);
-            __result = weights[weights.Count - 1].Fishable;
-            for (int i = 0; i < weights.Count; i++)
-            {
-                if (roll < scaled[i])
-                {
-                    __result = weights[i].Fishable;
-                    break;
-                }
-                roll -= scaled[i];
-            }
+            List<float> scaled = weights.ConvertAll(w => w.Weight * GetMultiplier(w.Fishable));
+            __result = weights[SlotMachineManagerPatch.Draw(scaled)].Fishable;
             return false;
         }
 

@@ -117,9 +117,9 @@ namespace SuperCreatures
 
         /// <summary>
         /// Draws an index by weight, so a weight of 0 never comes up while another is above 0. With
-        /// every weight at 0 each is as likely.
+        /// every weight at 0 each is as likely. The fishing patch draws with it too.
         /// </summary>
-        private static int Draw(List<float> weights)
+        internal static int Draw(List<float> weights)
         {
             float total = 0f;
             foreach (float weight in weights) total += weight;
