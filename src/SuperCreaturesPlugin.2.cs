@@ -134,16 +134,22 @@ namespace SuperCreatures
     [HarmonyPatch(typeof(SlotMachineManager), "RollRandom")]
     public static class SlotMachineManager_RollRandom_Patch
     {
-        public static void Prefix(Player roller)
+        public static void Prefix(Player roller, out int __state)
         {
+            __state = SuperCreaturesPlugin.SlotLegendaryChance.Value;
             if (!SuperCreaturesPlugin.ModEnabled.Value) return;
 
             if (SuperCreaturesPlugin.SlotAlwaysLegendary.Value)
             {
-                // This writes the config entry itself, not a per-roll value, so 100 stays in the
-                // entry until it is changed.
+                // This writes the config entry itself, so the postfix puts the user's chance back
+                // after the roll.
                 SuperCreaturesPlugin.SlotLegendaryChance.Value = 100;
             }
+        }
+
+        public static void Postfix(int __state)
+        {
+            SuperCreaturesPlugin.SlotLegendaryChance.Value = __state;
         }
     }
 
