@@ -9,7 +9,6 @@ namespace SuperCreatures
     /// RareFishMultiplier times, a boss or mini-boss BossHookMultiplier times, and other kinds keep
     /// their weight. The bait's weight list is the game's shared data, so it is only read.
     /// </summary>
-    // === FISHING PATCHES ===
     [HarmonyPatch(typeof(CreatureManager), "GetRandomItem")]
     public static class CreatureManager_GetRandomItem_Patch
     {

@@ -10,7 +10,6 @@ namespace SuperCreatures
     /// Patch CreatureUtils.GetWeightWithStandardDeviation - replaces the rolled weight
     /// with the plugin's generated creature scale for the given seed.
     /// </summary>
-    // === CREATURE SCALE PATCH ===
     [HarmonyPatch(typeof(CreatureUtils), "GetWeightWithStandardDeviation")]
     public static class CreatureUtils_GetWeight_Patch
     {
@@ -31,7 +30,6 @@ namespace SuperCreatures
     }
 
 
-    // === CREATURE SCALE PATCH ===
     [HarmonyPatch(typeof(Creature), "OnStartClient")]
     public static class Creature_OnStartClient_Scale_Patch
     {
@@ -43,7 +41,6 @@ namespace SuperCreatures
     /// <summary>
     /// Scale creatures loaded from save.
     /// </summary>
-    // === CREATURE SCALE PATCH ===
     [HarmonyPatch(typeof(Creature), "LoadFromSave")]
     public static class Creature_LoadFromSave_Scale_Patch
     {
@@ -56,7 +53,6 @@ namespace SuperCreatures
     /// <summary>
     /// Scale max HP by the creature's randomized weight.
     /// </summary>
-    // === CREATURE HP PATCHES ===
     [HarmonyPatch(typeof(Creature), "get_MaxHp")]
     public static class Creature_MaxHp_Patch
     {

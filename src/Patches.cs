@@ -9,12 +9,9 @@ using HarmonyLib;
 
 namespace SuperCreatures
 {
-    // === DRIP PATCHES ===
-
     /// <summary>
     /// Apply drip to a creature when it is initialized as bait, by chance or always.
     /// </summary>
-    // === DRIP + METALLIC PATCHES ===
     [HarmonyPatch(typeof(Item), "InitializeBait")]
     public static class Item_InitializeBait_Drip_Patch
     {
@@ -73,7 +70,6 @@ namespace SuperCreatures
             }
         }
     }
-    // === SKINS + DRIP PATCHES ===
 
     /// <summary>
     /// Apply drip to the hooked creature when HookItem is called, by chance or always.
@@ -130,7 +126,6 @@ namespace SuperCreatures
     /// <summary>
     /// Force the legendary chance to 100 when rolling (only if SlotAlwaysLegendary).
     /// </summary>
-    // === SLOT MACHINE PATCHES ===
     [HarmonyPatch(typeof(SlotMachineManager), "RollRandom")]
     public static class SlotMachineManager_RollRandom_Patch
     {
@@ -156,7 +151,6 @@ namespace SuperCreatures
     /// <summary>
     /// Patch PlayerCamera.Update to keep mouse cursor visible when our config menu is open.
     /// </summary>
-    // === MENU PATCHES ===
     [HarmonyPatch(typeof(PlayerCamera), "Update")]
     public static class SC_PlayerCamera_Update_Patch
     {
@@ -177,7 +171,6 @@ namespace SuperCreatures
     /// <summary>
     /// Patch PlayerCamera.ToggleMouse to prevent the game from capturing the cursor during menu access.
     /// </summary>
-    // === MENU PATCHES ===
     [HarmonyPatch(typeof(PlayerCamera), "ToggleMouse")]
     public static class SC_PlayerCamera_ToggleMouse_Patch
     {
@@ -201,7 +194,6 @@ namespace SuperCreatures
     /// <summary>
     /// Patch PlayerCamera.MouseInput to disable camera rotation when our config menu is open.
     /// </summary>
-    // === MENU PATCHES ===
     [HarmonyPatch(typeof(PlayerCamera), "MouseInput")]
     public static class SC_PlayerCamera_MouseInput_Patch
     {
@@ -218,7 +210,6 @@ namespace SuperCreatures
     /// <summary>
     /// Patch PlayerInventory.ScrollSlotInput to prevent tool switching while our menu is open.
     /// </summary>
-    // === MENU PATCHES ===
     [HarmonyPatch(typeof(PlayerInventory), "ScrollSlotInput")]
     public static class SC_PlayerInventory_ScrollSlotInput_Patch
     {
@@ -235,7 +226,6 @@ namespace SuperCreatures
     /// <summary>
     /// Patch PlayerHolding to prevent tool usage while our menu is open.
     /// </summary>
-    // === MENU PATCHES ===
     [HarmonyPatch(typeof(PlayerHolding), "PrimaryInput")]
     public static class SC_PlayerHolding_PrimaryInput_Patch
     {
@@ -250,7 +240,6 @@ namespace SuperCreatures
         }
     }
 
-    // === MENU PATCHES ===
     [HarmonyPatch(typeof(PlayerHolding), "SecondaryInput")]
     public static class SC_PlayerHolding_SecondaryInput_Patch
     {
@@ -261,7 +250,6 @@ namespace SuperCreatures
         }
     }
 
-    // === MENU PATCHES ===
     [HarmonyPatch(typeof(PlayerPunching), "PunchInput")]
     public static class SC_PlayerPunching_PunchInput_Patch
     {
@@ -272,7 +260,6 @@ namespace SuperCreatures
         }
     }
 
-    // === MENU PATCHES ===
     [HarmonyPatch(typeof(FishingRod), "PrimaryInput")]
     public static class SC_FishingRod_PrimaryInput_Patch
     {
@@ -283,7 +270,6 @@ namespace SuperCreatures
         }
     }
 
-    // === MENU PATCHES ===
     [HarmonyPatch(typeof(FishingRod), "SecondaryInput")]
     public static class SC_FishingRod_SecondaryInput_Patch
     {

@@ -8,7 +8,6 @@ namespace SuperCreatures
     /// does: ten slots drawn by the category weights from the items the filter takes, the won slot's
     /// skin by the rarity chances or the forced skin, and Common skins on the other slots.
     /// </summary>
-    // === SLOT MACHINE PATCHES ===
     [HarmonyPatch(typeof(SlotMachineManager), "RollRandom")]
     public static class SlotMachineManagerPatch
     {

@@ -300,7 +300,7 @@ namespace SuperCreatures
 
             LoadIcon();
 
-            // 1. Dark Slate, Crystal Blue & Teal Theme
+            // Dark Slate, Crystal Blue & Teal Theme
             Color winBg = new Color(0.04f, 0.05f, 0.07f, 0.98f);
             Color winBorder = new Color(0.08f, 0.10f, 0.13f, 1.0f);
             Color winDarkBorder = new Color(0.18f, 0.22f, 0.28f, 1.0f);
