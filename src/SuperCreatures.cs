@@ -9,9 +9,6 @@ namespace SuperCreatures
 {
     public static class PluginInfo
     {
-        /// <summary>
-        /// RenderSettings_Postfix compares against this same string as a literal.
-        /// </summary>
         public const string GUID = "com.howToFish.supercreatures";
         public const string NAME = "SuperCreatures";
         public const string VERSION = "1.0.3";
@@ -43,9 +40,8 @@ namespace SuperCreatures
                 var guidField = AccessTools.Field(selectedObj.GetType(), "Guid");
                 // If Guid is not a string, this cast throws, and the catch below absorbs it.
                 var guid = guidField != null ? (string)guidField.GetValue(selectedObj) : null;
-                // This literal must stay equal to PluginInfo.GUID, or the labels are never
-                // translated; only the settings page of this mod is changed.
-                if (guid != "com.howToFish.supercreatures") return;
+                // Only the settings page of this mod is changed.
+                if (guid != PluginInfo.GUID) return;
 
                 var rightField = AccessTools.Field(__instance.GetType(), "_right");
                 var rightRect = rightField != null ? (RectTransform)rightField.GetValue(__instance) : null;

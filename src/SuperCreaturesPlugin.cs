@@ -10,11 +10,7 @@ using UnityEngine.InputSystem;
 
 namespace SuperCreatures
 {
-    /// <summary>
-    /// The version literal "1.0.3" is repeated in the log line in Awake and in the window header.
-    /// Keep all three in step.
-    /// </summary>
-    [BepInPlugin("com.howToFish.supercreatures", "SuperCreatures", "1.0.3")]
+    [BepInPlugin(PluginInfo.GUID, PluginInfo.NAME, PluginInfo.VERSION)]
     [BepInDependency("community.howtofish.modmenu", BepInDependency.DependencyFlags.SoftDependency)]
     public class SuperCreaturesPlugin : BaseUnityPlugin
     {
@@ -115,9 +111,8 @@ namespace SuperCreatures
             RareFishMultiplier = Config.Bind("4. Fishing Multipliers", "RareFishMultiplier", 2.0f, new ConfigDescription("Spawn weight multiplier for rare fish.", new AcceptableValueRange<float>(1.0f, 10.0f)));
             BossHookMultiplier = Config.Bind("4. Fishing Multipliers", "BossHookMultiplier", 1.0f, new ConfigDescription("Hook multiplier for Bosses.", new AcceptableValueRange<float>(1.0f, 10.0f)));
 
-            // This ID is the same as the plugin GUID, and UnpatchSelf in OnDestroy removes only
-            // the patches registered under it.
-            _harmony = new Harmony("com.howToFish.supercreatures");
+            // UnpatchSelf in OnDestroy removes only the patches registered under this ID.
+            _harmony = new Harmony(PluginInfo.GUID);
             // All config entries are bound above, before PatchAll, so the static properties are
             // non-null by the time any patch is applied.
             _harmony.PatchAll();
@@ -125,7 +120,7 @@ namespace SuperCreatures
             // Patch ModMenu if it's installed
             TryPatchModMenu();
 
-            Log.LogInfo(string.Format("{0} v{1} initialized.", "SuperCreatures", "1.0.3"));
+            Log.LogInfo(string.Format("{0} v{1} initialized.", PluginInfo.NAME, PluginInfo.VERSION));
         }
 
         public static void TryPatchModMenu()
@@ -575,7 +570,7 @@ namespace SuperCreatures
                 }
                 GUILayout.BeginVertical();
                 GUILayout.Label("SuperCreatures", _titleStyle);
-                GUILayout.Label(string.Format("v{0} | Config Overlay", "1.0.3"), _subTitleStyle);
+                GUILayout.Label(string.Format("v{0} | Config Overlay", PluginInfo.VERSION), _subTitleStyle);
                 GUILayout.EndVertical();
                 GUILayout.FlexibleSpace();
                 string langLabel = (SelectedLanguage.Value == ModLanguage.Russian) ? "RU" : "EN";
