@@ -1,9 +1,5 @@
 #pragma warning disable CS0618
-using System;
 using System.Reflection;
-using System.Linq;
-using BepInEx;
-using BepInEx.Configuration;
 using UnityEngine;
 using HarmonyLib;
 

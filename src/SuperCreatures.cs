@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Concurrent;
-using BepInEx;
 using HarmonyLib;
 using TMPro;
 using UnityEngine;

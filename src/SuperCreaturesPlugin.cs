@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using BepInEx;
@@ -132,14 +133,14 @@ namespace SuperCreatures
             try
             {
                 // Try to find and patch NativeModMenu.RenderSettings
-                System.Type modMenuType = System.Type.GetType("HowToFish.ModMenu.NativeModMenu, HowToFish.ModMenu")
-                    ?? System.Type.GetType("HowToFish.ModMenu.NativeModMenu, ModMenu");
+                Type modMenuType = Type.GetType("HowToFish.ModMenu.NativeModMenu, HowToFish.ModMenu")
+                    ?? Type.GetType("HowToFish.ModMenu.NativeModMenu, ModMenu");
                 // Type.GetType returns null instead of throwing when the assembly or type is
                 // missing, so both assembly names can be tried in turn.
                 if (modMenuType != null)
                 {
-                    System.Reflection.MethodInfo original = AccessTools.Method(modMenuType, "RenderSettings");
-                    System.Reflection.MethodInfo postfix = AccessTools.Method(typeof(ModMenuLivePatch), "RenderSettings_Postfix");
+                    MethodInfo original = AccessTools.Method(modMenuType, "RenderSettings");
+                    MethodInfo postfix = AccessTools.Method(typeof(ModMenuLivePatch), "RenderSettings_Postfix");
                     // If either method cannot be found, patching is skipped quietly and the menu
                     // is reachable only through the hotkey.
                     if (original != null && postfix != null)
@@ -970,10 +971,10 @@ namespace SuperCreatures
                 {
                     // The as-cast yields null if the field holds another type, which leads on to
                     // the slot machine lookup.
-                    System.Collections.Generic.Dictionary<byte, Item> allItems = allItemsField.GetValue(null) as System.Collections.Generic.Dictionary<byte, Item>;
+                    Dictionary<byte, Item> allItems = allItemsField.GetValue(null) as Dictionary<byte, Item>;
                     if (allItems != null)
                     {
-                        foreach (System.Collections.Generic.KeyValuePair<byte, Item> kvp in allItems)
+                        foreach (KeyValuePair<byte, Item> kvp in allItems)
                         {
                             Item it = kvp.Value;
                             if (it != null && it.SkinPreset != null && SlotMachineManagerPatch.MatchesItem(it, filter))
