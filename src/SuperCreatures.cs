@@ -14,9 +14,6 @@ namespace SuperCreatures
     public enum SlotItemFilter { All, KnivesOnly, SnipersOnly, AssaultRiflesOnly, FishingRodsOnly, ShotgunsOnly, BoatsOnly }
     public enum ModLanguage { English, Russian }
 
-    // ==========================================
-    // ✅ ЖИВОЙ ПАТЧ МОД-МЕНЮ для F5
-    // ==========================================
     public static class ModMenuLivePatch
     {
         // НАТИВНЫЙ ПЕРЕХВАТЧИК UI (Срабатывает в тот же миг, когда отрисовываются ячейки меню)
